@@ -293,10 +293,9 @@ public class GamePlay : MonoBehaviour {
 
     public void ConvertTimer()
     {
-        // The format "00" rounds rather than truncates the seconds: 59.6 s shows as "00:60", while
-        // the minutes use Floor.
+        // The seconds are floored like the minutes: 59.6 s shows as "00:59".
         string mins = Mathf.Floor(_Levels[levelNo - 1].myTimer / 60).ToString("00");
-        string seconds = (_Levels[levelNo - 1].myTimer % 60).ToString("00");
+        string seconds = Mathf.Floor(_Levels[levelNo - 1].myTimer % 60).ToString("00");
         timerTxt.text = mins + ":" + seconds;
     }
 

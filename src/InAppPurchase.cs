@@ -107,6 +107,7 @@ public class InAppPurchase : MonoBehaviour
     }
     public void PlaySound()
     {
+        AudioSource.PlayClipAtPoint(Sound_Touch, camera.transform.position);
     }
     public void Next()
     {

@@ -22,8 +22,8 @@ public class PedestrianController : MonoBehaviour
 
     void UpdateSpeed(out float carSpeed)
     {
-        // The world-space z velocity is passed to the AI as the speed.
-        carSpeed = body.velocity.z;
+        // The body's speed, the velocity's magnitude, is passed to the AI as the speed.
+        carSpeed = body.velocity.magnitude;
     }
 
     void OnAIUpdate(float steering, float brake, float throttle, bool isUpSideDown)
