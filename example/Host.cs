@@ -31,6 +31,7 @@ public static class Host
 
     public static void Load(string name)
     {
+        SceneManager.LoadScene(name); // ends the objects of the scene before
         SceneManager.sceneToLoad = null;
         // "MainMenu" holds no script of this code: the garage is shown in its place.
         scene = name == "MainMenu" ? "Garage" : name;
