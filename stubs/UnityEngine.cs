@@ -38,7 +38,7 @@ namespace UnityEngine
     {
         public GameObject gameObject;
         public Transform transform => gameObject.transform;
-        public string tag { get => gameObject.tag; set => gameObject.tag = value; }
+        public string tag => gameObject.tag;
         public T GetComponent<T>() => gameObject.GetComponent<T>();
 
         // The object itself first, then its children in order, depth first.
@@ -207,7 +207,7 @@ namespace UnityEngine
     }
 
     [Flags]
-    public enum RigidbodyConstraints { None = 0, FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezeAll = 126 }
+    public enum RigidbodyConstraints { FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezeAll = 126 }
 
     public class Rigidbody : Component
     {
@@ -249,9 +249,8 @@ namespace UnityEngine.SceneManagement
 
         public static void LoadScene(string sceneName)
         {
-            foreach (var go in GameObject.scene)
-                go.destroyed = true;
-            GameObject.scene.Clear();
+            foreach (var go in GameObject.scene.ToArray())
+                Object.Destroy(go);
             sceneToLoad = sceneName;
         }
     }
