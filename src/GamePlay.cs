@@ -426,6 +426,7 @@ public class GamePlay : MonoBehaviour {
     }
     public void MainMenu()
     {
+        Time.timeScale = 1;
         SceneManager.LoadScene("MainMenu");
     }
     public void Restart()

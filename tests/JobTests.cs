@@ -234,6 +234,9 @@ public class JobTests
         Assert.Equal((false, 0f, true), (car.engineRunning, Time.timeScale, game.Pause_pnl.activeSelf));
         game.PauseUnPause();
         Assert.Equal((true, 1f, false), (car.engineRunning, Time.timeScale, game.Pause_pnl.activeSelf));
+        game.PauseUnPause();
+        game.MainMenu();
+        Assert.Equal(1f, Time.timeScale);
     }
 
     [Fact]
