@@ -370,8 +370,8 @@ public class GamePlay : MonoBehaviour {
         ConsoliAds.Instance.ShowInterstitial(2);
         SceneManager.LoadScene("LevelSelection");
         print (LevelManger.ins);
-        // This is called after LoadLevelComponents... after LoadScene. In Unity the scene switch
-        // completes at the end of the frame, so this call still runs in the current scene.
+        // This is called after LoadScene. In Unity the scene switch completes at the end of the
+        // frame, so this call still runs in the current scene.
         LevelManger.ins.LevelCompleted (3);
     }
 
